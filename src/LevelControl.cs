@@ -40,6 +40,8 @@ public class LevelControl : MonoBehaviour
     /// </summary>
     private void Awake()
     {
+        instance = this;
+        StartCoroutine(Brief());
         if(PlayerPrefs.GetString("Mode") == "Day")
         {
             // timeScale persists across scene loads, and game over, win and pause all leave it at

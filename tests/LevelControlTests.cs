@@ -33,4 +33,22 @@ public class LevelControlTests
         Assert.True(Shown("Text_3"));
         Assert.Equal(1, Time.timeScale);
     }
+
+    [Fact]
+    public void BriefingHidesAfter25Seconds()
+    {
+        Load("Day", 1);
+        Engine.Run(24);
+        Assert.True(Shown("Mission Text"));
+        Engine.Run(2);
+        Assert.False(Shown("Mission Text"));
+    }
+
+    [Fact]
+    public void InstanceIsTheLoadedController()
+    {
+        Load("Day", 0).Restart();
+        LevelControl.Instance.PauseBtn();
+        Assert.True(GameObject.Find("GameManager").GetComponent<LevelControl>().PausePanel.activeSelf);
+    }
 }
