@@ -23,15 +23,127 @@ public class LevelControlTests
         return GameObject.Find("Canvas").transform.Find(name).gameObject.activeSelf;
     }
 
-    [Fact]
-    public void DayMissionOpens()
+    private static void AssertEnded(LevelControl control, GameObject panel)
     {
-        LevelControl control = Load("Day", 2);
-        Assert.True(control.Levels[2].activeSelf);
-        Assert.Equal("true", PlayerPrefs.GetString("MissionTwo"));
-        Assert.Equal(4, GameObject.Find("M24_Gun").GetComponent<Gun>().Clip);
-        Assert.True(Shown("Text_3"));
+        Assert.True(panel.activeSelf);
+        Assert.False(control.PauseButton.activeSelf);
+        Assert.Equal(0, Time.timeScale);
+        Assert.False(GameObject.Find("GameManager").GetComponent<AudioSource>().enabled);
+        Assert.All(new[] { "Slider", "4x", "8x", "ScopeText" }, name => Assert.False(Shown(name)));
+    }
+
+    [Theory]
+    [InlineData("Day", 2, 2, "MissionTwo", 4)]
+    [InlineData("Night", 6, 5, "MissionSix", 8)]
+    [InlineData("empty", 2, -1, "MissionTwo", 0)]
+    public void MissionOpens(string mode, int level, int opened, string flag, int clip)
+    {
+        LevelControl control = Load(mode, level);
+        for (int i = 0; i < 10; i++)
+        {
+            Assert.Equal(i == opened, control.Levels[i].activeSelf);
+            Assert.Equal(i == opened, Shown("Text_" + (i + 1)));
+        }
+        Assert.Equal(opened >= 0 ? "true" : "", PlayerPrefs.GetString(flag));
+        Assert.Equal(clip, GameObject.Find("M24_Gun").GetComponent<Gun>().Clip);
+        Assert.Equal(opened >= 0 ? 1 : 0, Time.timeScale);
+    }
+
+    [Theory]
+    [InlineData("Day", 0, 35)]
+    [InlineData("Night", 8, 40)]
+    public void CountdownEndsInGameOver(string mode, int level, int seconds)
+    {
+        LevelControl control = Load(mode, level);
+        Engine.Run(5);
+        Assert.Equal("00 : " + (seconds - 5), control.text.text);
+        Engine.Run(seconds - 5.1f);
+        Assert.False(control.GameOver.activeSelf);
+        Engine.Run(0.2f);
+        AssertEnded(control, control.GameOver);
+        Assert.Equal(1, Interstitial.shown);
+        Engine.Run(1);
+        Assert.Equal(1, Interstitial.shown);
+    }
+
+    [Theory]
+    [InlineData("Day", 0)]
+    [InlineData("Night", 7)]
+    public void LastEnemyGoneWins(string mode, int level)
+    {
+        LevelControl control = Load(mode, level);
+        GameObject.FindWithTag("Enemy").SetActive(false);
+        Engine.Run(2);
+        Assert.False(control.GameWin.activeSelf);
+        GameObject.FindWithTag("Enemy").SetActive(false);
+        Engine.Run(0.7f);
+        Assert.False(control.GameWin.activeSelf);
+        Engine.Run(0.2f);
+        AssertEnded(control, control.GameWin);
+        Assert.Equal(1, Interstitial.shown);
+        Engine.Run(1);
+        Assert.Equal(1, Interstitial.shown);
+    }
+
+    [Fact]
+    public void PauseStopsTheCountdownAndResumeGoesOn()
+    {
+        LevelControl control = Load("Day", 0);
+        Engine.Run(1);
+        control.PauseBtn();
+        Engine.Run(2);
+        Assert.True(control.PausePanel.activeSelf);
+        Assert.Equal("00 : 34", control.text.text);
+        control.Resume();
+        Engine.Run(2);
+        Assert.False(control.PausePanel.activeSelf);
+        Assert.Equal("00 : 32", control.text.text);
+    }
+
+    [Fact]
+    public void RestartOpensTheMissionAnew()
+    {
+        Load("Day", 0);
+        Engine.Run(35.1f);
+        GameObject.Find("GameManager").GetComponent<LevelControl>().Restart();
+        LevelControl control = GameObject.Find("GameManager").GetComponent<LevelControl>();
+        Engine.Run(1);
+        Assert.Equal("00 : 34", control.text.text);
         Assert.Equal(1, Time.timeScale);
+        Assert.False(control.GameOver.activeSelf);
+        Assert.True(control.PauseButton.activeSelf);
+        Assert.True(control.Levels[0].activeSelf);
+        Assert.True(Shown("Slider"));
+    }
+
+    [Fact]
+    public void HomeLoadsTheMenu()
+    {
+        Load("Day", 0).Home();
+        Assert.Equal(0, Application.loadedLevel);
+        Assert.False(GameObject.Find("GameManager"));
+    }
+
+    [Theory]
+    [InlineData("Day", 2, "level_3", 4)]
+    [InlineData("Night", 10, "level_10", 10)]
+    public void NextSavesTheLevelAndLoadsTheMenu(string mode, int level, string key, int value)
+    {
+        Load(mode, level).Next();
+        Assert.Equal(value, PlayerPrefs.GetInt(key));
+        Assert.Equal(0, Application.loadedLevel);
+    }
+
+    [Fact]
+    public void QuitClearsTheMissionPick()
+    {
+        Load("Day", 3);
+        Engine.Quit();
+        Assert.Equal("empty", PlayerPrefs.GetString("Mode"));
+        Assert.Equal(0, PlayerPrefs.GetInt("Level"));
+        Application.LoadLevel(1);
+        Assert.DoesNotContain(GameObject.Find("GameManager").GetComponent<LevelControl>().Levels, level => level.activeSelf);
+        Assert.Equal(0, GameObject.Find("M24_Gun").GetComponent<Gun>().Clip);
     }
 
     [Fact]
