@@ -232,7 +232,7 @@ namespace UnityEngine
     /// </summary>
     public static class Engine
     {
-        public const float step = 0.02f;
+        internal const float step = 0.02f;
         public static Action<int> sceneBuilder;
         internal static readonly List<GameObject> scene = new List<GameObject>();
         internal static readonly List<(IEnumerator routine, float resumeAt)> routines = new List<(IEnumerator, float)>();

@@ -23,6 +23,10 @@ public class LevelControlTests
         return GameObject.Find("Canvas").transform.Find(name).gameObject.activeSelf;
     }
 
+    /// <summary>
+    /// The end of a mission: its panel shown, play stopped, and one interstitial, however many
+    /// frames follow.
+    /// </summary>
     private static void AssertEnded(LevelControl control, GameObject panel)
     {
         Assert.True(panel.activeSelf);
@@ -30,6 +34,9 @@ public class LevelControlTests
         Assert.Equal(0, Time.timeScale);
         Assert.False(GameObject.Find("GameManager").GetComponent<AudioSource>().enabled);
         Assert.All(new[] { "Slider", "4x", "8x", "ScopeText" }, name => Assert.False(Shown(name)));
+        Assert.Equal(1, Interstitial.shown);
+        Engine.Run(1);
+        Assert.Equal(1, Interstitial.shown);
     }
 
     [Theory]
@@ -61,9 +68,6 @@ public class LevelControlTests
         Assert.False(control.GameOver.activeSelf);
         Engine.Run(0.2f);
         AssertEnded(control, control.GameOver);
-        Assert.Equal(1, Interstitial.shown);
-        Engine.Run(1);
-        Assert.Equal(1, Interstitial.shown);
     }
 
     [Theory]
@@ -80,9 +84,6 @@ public class LevelControlTests
         Assert.False(control.GameWin.activeSelf);
         Engine.Run(0.2f);
         AssertEnded(control, control.GameWin);
-        Assert.Equal(1, Interstitial.shown);
-        Engine.Run(1);
-        Assert.Equal(1, Interstitial.shown);
     }
 
     [Fact]
