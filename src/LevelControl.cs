@@ -21,6 +21,10 @@ public class LevelControl : MonoBehaviour
     /// Countdown in seconds for levels 4, 7, 8, 9 and 10, which get 40 seconds instead of 35.
     /// </summary>
     private float FiveTime = 40;
+    /// <summary>
+    /// Set when WinPanel starts, so the win is handled once and not again on every later frame.
+    /// </summary>
+    private bool won = false;
 
     private static LevelControl instance = null;
 
@@ -157,7 +161,7 @@ public class LevelControl : MonoBehaviour
        
             // Time runs out only once the value drops below zero, so reaching exactly 0 does not
             // end the mission.
-            if (timeleft < 0)
+            if (timeleft < 0 && !GameOver.activeSelf)
             {
                 Time.timeScale = 0;
                 PauseButton.SetActive(false);
@@ -185,7 +189,7 @@ public class LevelControl : MonoBehaviour
 
             text.text = string.Format("{0:00} : {1:00}", minutes, seconds, fraction);
 
-            if (FiveTime < 0)
+            if (FiveTime < 0 && !GameOver.activeSelf)
             {
                 Time.timeScale = 0;
                 PauseButton.SetActive(false);
@@ -201,6 +205,10 @@ public class LevelControl : MonoBehaviour
             }
         }
      
+        if (won)
+        {
+            return;
+        }
 
         // A mission is won when no active object tagged "Enemy" remains in the scene.
         if (PlayerPrefs.GetInt("Level") == 0)
@@ -374,6 +382,7 @@ public class LevelControl : MonoBehaviour
     /// </summary>
     IEnumerator WinPanel()
     {
+        won = true;
         // WaitForSeconds uses scaled time, so pausing during this delay also delays the panel.
         yield return new WaitForSeconds(0.8f);
         Time.timeScale = 0;

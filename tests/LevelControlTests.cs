@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using FyberPlugin;
 using UnityEngine;
 using Xunit;
@@ -24,8 +26,8 @@ public class LevelControlTests
     }
 
     /// <summary>
-    /// The end of a mission: its panel shown, play stopped, and one interstitial, however many
-    /// frames follow.
+    /// The end of a mission: its panel shown, play stopped, and one interstitial and no error,
+    /// however many frames follow.
     /// </summary>
     private static void AssertEnded(LevelControl control, GameObject panel)
     {
@@ -35,8 +37,13 @@ public class LevelControlTests
         Assert.False(GameObject.Find("GameManager").GetComponent<AudioSource>().enabled);
         Assert.All(new[] { "Slider", "4x", "8x", "ScopeText" }, name => Assert.False(Shown(name)));
         Assert.Equal(1, Interstitial.shown);
+        TextWriter error = Console.Error;
+        StringWriter log = new StringWriter();
+        Console.SetError(log);
         Engine.Run(1);
+        Console.SetError(error);
         Assert.Equal(1, Interstitial.shown);
+        Assert.DoesNotContain("Exception", log.ToString());
     }
 
     [Theory]
@@ -76,6 +83,7 @@ public class LevelControlTests
     public void LastEnemyGoneWins(string mode, int level)
     {
         LevelControl control = Load(mode, level);
+        PlayerPrefs.SetString("Show", "true");
         GameObject.FindWithTag("Enemy").SetActive(false);
         Engine.Run(2);
         Assert.False(control.GameWin.activeSelf);
